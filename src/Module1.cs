@@ -3,6 +3,48 @@ using System.DirectoryServices;
 
 internal class Module1
 {
+	// The first argument names the command, which is the method of the same name.
+	internal static void Main(string[] args)
+	{
+		switch (args.Length > 0 ? args[0] : "")
+		{
+			case "list_site":
+				list_site();
+				break;
+			case "show_site":
+				show_site(args[1]);
+				break;
+			case "list_domain":
+				list_domain(args[1]);
+				break;
+			case "add_domain":
+				add_domain(args[1], args[2]);
+				break;
+			case "del_domain":
+				del_domain(args[1], args[2]);
+				break;
+			case "list_app":
+				list_app();
+				break;
+			case "show_app":
+				show_app(args[1]);
+				break;
+			case "del_app":
+				del_app(args[1]);
+				break;
+			case "remove_app_site":
+				// The sites are children of the web service entry, and their removal is written
+				// by its CommitChanges.
+				DirectoryEntry service = new DirectoryEntry("IIS://localhost/W3SVC");
+				remove_app_site(service, args[1]);
+				service.CommitChanges();
+				break;
+			default:
+				Console.WriteLine("usage: Program list_site | show_site ID | list_domain ID | add_domain ID DOMAIN | del_domain ID DOMAIN | list_app | show_app NAME | del_app NAME | remove_app_site NAME");
+				break;
+		}
+	}
+
 	internal static void del_app(string name)
 	{
 		DirectoryEntry pools = new DirectoryEntry("IIS://localhost/W3SVC/AppPools");
