@@ -38,6 +38,7 @@ internal class Module1
 				DirectoryEntry service = new DirectoryEntry("IIS://localhost/W3SVC");
 				remove_app_site(service, args[1]);
 				service.CommitChanges();
+				service.Close();
 				break;
 			default:
 				Console.WriteLine("usage: Program list_site | show_site ID | list_domain ID | add_domain ID DOMAIN | del_domain ID DOMAIN | list_app | show_app NAME | del_app NAME | remove_app_site NAME");
@@ -54,6 +55,7 @@ internal class Module1
 		pools.Children.Remove(pool);
 		pools.CommitChanges();
 		pools.Close();
+		pool.Close();
 	}
 
 	internal static void add_domain(string id, string domain)
@@ -107,7 +109,9 @@ internal class Module1
 			{
 				Console.WriteLine(child.Path);
 			}
+			child.Close();
 		}
+		service.Close();
 	}
 
 	internal static void show_site(string id)
@@ -116,6 +120,7 @@ internal class Module1
 		foreach (DirectoryEntry child in root.Children)
 		{
 			Console.WriteLine(child.Path);
+			child.Close();
 		}
 		foreach (PropertyValueCollection property in root.Properties)
 		{
@@ -127,6 +132,7 @@ internal class Module1
 			}
 			Console.Write("\n");
 		}
+		root.Close();
 	}
 
 	internal static void list_app()
@@ -136,7 +142,9 @@ internal class Module1
 		{
 			string name = pool.Path.Substring(31);
 			Console.WriteLine(name);
+			pool.Close();
 		}
+		pools.Close();
 	}
 
 	internal static void remove_app_site(DirectoryEntry root, string name)
@@ -161,6 +169,7 @@ internal class Module1
 			path = "IIS://localhost/W3SVC" + path.Substring(slash);
 			root.Children.Remove(new DirectoryEntry(path));
 		}
+		pool.Close();
 	}
 
 	internal static void show_children(DirectoryEntry root)
@@ -185,5 +194,6 @@ internal class Module1
 	{
 		DirectoryEntry pool = new DirectoryEntry("IIS://localhost/W3SVC/AppPools/" + name);
 		show_children(pool);
+		pool.Close();
 	}
 }

@@ -79,8 +79,8 @@ namespace System.DirectoryServices
 		{
 		}
 
-		// EnumAppsInPool, the one method called: the paths of the nodes whose AppPoolId is this
-		// pool's name, in IIS's form /LM/W3SVC/1/ROOT/.
+		// EnumAppsInPool: the paths of the nodes whose AppPoolId is this pool's name, in IIS's form
+		// /LM/W3SVC/1/ROOT/.
 		public object Invoke(string methodName, params object[] args)
 		{
 			string name = Path.Substring(Path.LastIndexOf('/') + 1);
@@ -102,8 +102,7 @@ namespace System.DirectoryServices
 
 	public class PropertyCollection : List<PropertyValueCollection>
 	{
-		// A name that isn't set gives an empty collection, kept so that what is added to it is
-		// written.
+		// A name that isn't set gives an empty collection, kept so what is added is written.
 		public PropertyValueCollection this[string name]
 		{
 			get
