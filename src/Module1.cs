@@ -66,7 +66,7 @@ internal class Module1
 		// single entry.
 		if (bindings.IndexOf(":80:" + domain) == -1)
 		{
-			site.Properties["ServerBindings"].Add(":80:" + domain);
+			bindings.Add(":80:" + domain);
 			site.CommitChanges();
 		}
 		site.Close();
